@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Web;
+using System.Web.Caching;
+using Syvevia.Enums;
+using Syvevia.Utils;
+
+namespace Syvevia.Handlers
+{
+    public sealed class ClientResourceHandler : IHttpHandler
+    {
+        HttpRequest _request;
+        HttpResponse _response;
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            _request = context.Request;
+            _response = context.Response;
+
+            var queryString = _request.QueryString;
+           
+            string path = queryString["p"];
+            string path_plus_isGZip = null;
+            int length = 0;
+            ContentType contentType = GetContentType(queryString["t"]);
+            string resolvedPath;
+            byte[] content = null;
+            bool isFicitious;
+            bool isGZip = UHttp.IsGZipSupported(_request);
+
+            path_plus_isGZip = path + isGZip;
+            content = context.Cache[path_plus_isGZip] as byte[];
+            
+            SetResponse(contentType, isGZip);
+
+            if (content == null)
+            {
+                if (queryString["c"] != null)
+                {
+                    string[] paths = path.Split(',');
+                    int numberOfPaths = paths.Length;
+                    string[] resolvedPaths = new string[numberOfPaths];
+                    int totalLength = 0;
+                    bool isAnyFictitious = false;
+
+                    for (int i = 0; i < numberOfPaths; i++)
+                    {
+                        path = paths[i];
+                        resolvedPath = GetPath(path, out isFicitious, out length);
+                        
+                        if (isFicitious)
+                        {
+                            resolvedPaths[i] = resolvedPath;
+                            totalLength += length;
+                        }
+                        else
+                            isAnyFictitious = true;
+                    }
+
+                    byte[] data = ReadJavaScripts(resolvedPaths, totalLength);
+                    content = isGZip ? UHttp.GZipCompress(data) : data;
+
+                    if (!isAnyFictitious)
+                        context.Cache.Add(path_plus_isGZip,
+                            content,
+                            new System.Web.Caching.CacheDependency(resolvedPaths),
+                            DateTime.UtcNow.AddDays(10),
+                            Cache.NoSlidingExpiration,
+                            CacheItemPriority.High,
+                            null);
+                }
+                else
+                {
+                    resolvedPath = GetPath(path, out isFicitious, out length);
+
+                    if (isFicitious)
+                    {
+                        byte[] data = ReadJavaScript(resolvedPath);
+                        content = isGZip ? UHttp.GZipCompress(data) : data;
+                    }
+                    else
+                        return;
+                }
+            }
+
+            _response.BinaryWrite(content);
+            _response.End();
+        }
+
+        // helper methods
+        private ContentType GetContentType(string type)
+        {
+            ContentType content = ContentType.Unknown;
+
+            switch(type)
+            {
+                case "js":
+                    content = ContentType.JavaScript;
+                    break;
+                case "css":
+                    content = ContentType.Css;
+                    break;
+            }
+
+            return content;
+        }
+
+        private void SetResponse(ContentType type, bool useGZip)
+        {
+            _response.ContentType = type == ContentType.JavaScript ?
+                            "application/x-javascript" : "text/css";
+            _response.Charset = "utf-8";
+
+            if (useGZip)
+            {
+                _response.AppendHeader("Content-Encoding", "gzip");
+            }
+        }
+
+        private string GetPath(string path, out bool ifExists, out int length)
+        {
+            path = UPath.ResolveFullFilePath(path);
+
+            var miniPath = Path.ChangeExtension(path, ".min.js");
+
+            if (File.Exists(miniPath))
+            {
+                var fileInfo = new FileInfo(miniPath);
+                length = (int)fileInfo.Length;
+                ifExists = true;
+
+                return miniPath;
+            }
+            else
+            {
+                if (File.Exists(path))
+                {
+                    var fileInfo = new FileInfo(path);
+                    length = (int)fileInfo.Length;
+                    ifExists = true;
+
+                    return path;
+                }
+                else
+                {
+                    length = 0;
+                    ifExists = false;
+
+                    return path;
+                }
+            }
+        }
+
+        private byte[] ReadJavaScripts(string[] paths, int totalLength)
+        {
+            int length = paths.Length;
+            string path = string.Empty;
+            int length2 = 0;
+            int currentLength = 0;
+            byte[] data = new byte[totalLength];
+
+            for (int i = 0; i < length; i++)
+            {
+                path = paths[i];
+
+                if (path != null)
+                {
+                    using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                    {
+                        length2 = (int)fs.Length;
+                        fs.Read(data, currentLength, length2);
+                    }
+
+                    currentLength = length2 + currentLength;
+                }
+            }
+
+            return data;
+        }
+
+        private byte[] ReadJavaScript(string path)
+        {
+            byte[] data;
+
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+            {
+                data = new byte[fs.Length];
+                fs.Read(data, 0, data.Length);
+            }
+
+            return data;
+        }
+    }
+}

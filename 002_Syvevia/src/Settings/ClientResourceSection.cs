@@ -1,0 +1,36 @@
+using System.Configuration;
+
+namespace Syvevia.Settings
+{
+    public sealed class ClientResourceSection : ConfigurationSection
+    {
+        private static ClientResourceSection _setting = ConfigurationManager.GetSection(
+            "syvevia.common/clientResource") as ClientResourceSection;
+
+        public static ClientResourceSection Setting
+        {
+            get
+            {
+                return _setting;
+            }
+        }
+
+        [ConfigurationProperty("js", IsDefaultCollection = true)]
+        public JavaScriptCollection JavaScripts
+        {
+            get
+            {
+                return (JavaScriptCollection)this["js"];
+            }
+        }
+
+        [ConfigurationProperty("css", IsDefaultCollection = true)]
+        public CSSCollection CSS
+        {
+            get
+            {
+                return (CSSCollection)this["css"];
+            }
+        }
+    }
+}

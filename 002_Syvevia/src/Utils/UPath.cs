@@ -1,0 +1,23 @@
+using System.Web;
+using System.Resources;
+using System;
+
+namespace Syvevia.Utils
+{
+    /// <summary>
+    /// 路径处理类
+    /// </summary>
+    public static class UPath
+    {
+        /// <summary>
+        /// 解析标准路径为文件绝对路径
+        /// </summary>
+        /// <param name="path">标准路径</param>
+        /// <returns></returns>
+        public static string ResolveFullFilePath(string path)
+        {
+            
+            return HttpContext.Current.Request.PhysicalApplicationPath + path.Substring(2).Replace("/", "\\");
+        }
+    }
+}

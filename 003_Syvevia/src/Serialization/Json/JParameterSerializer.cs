@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Reflection;
+using Syvevia.Utilities;
+
+namespace Syvevia.Serialization.Json
+{
+    public class JParameterSerializer : IJsonParameterSerializer
+    {
+        private JReader _rd;
+        private IJsonSerializer _js;
+
+        public JParameterSerializer(int length)
+        {
+            _rd = new JReader(length);
+            _js = new JSerializer();
+        }
+
+        public JParameterSerializer(int length, IJsonSerializer js)
+        {
+            _rd = new JReader(length);
+            _js = js;
+        }
+
+        public object[] Deserialize(string json, ParameterInfo[] parameters)
+        {
+            var pairs = _rd.Deserialize(json, parameters.Length);
+            object[] obj = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                var info = parameters[i];
+                var name = info.Name;
+                var parameterType = info.ParameterType;
+                var code = Type.GetTypeCode(parameterType);
+                object result = null;
+                switch (code)
+                {
+                    case TypeCode.Object:
+                        result = _js.Deserialize(pairs[name].Value, parameterType);
+                        break;
+                    default:
+                        result = UString.ConvertTo(pairs[name].Value, code);
+                        break;
+                }
+                obj[i] = result;
+            }
+            return obj;
+        }
+    }
+
+    public interface IJsonReader
+    {
+        Dictionary<string, JPair> Deserialize(string json, int size);
+    }
+}

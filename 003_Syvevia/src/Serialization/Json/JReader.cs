@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using Syvevia.Newtonsoft.Json;
+using System;
+using System.Linq;
+using System.Text;
+using System.IO;
+
+namespace Syvevia.Serialization.Json
+{
+    public class JReader : IJsonReader
+    {
+        private JsonReader _jd;
+        private StringReader _sr;
+        private Dictionary<string, JPair> _params;
+        private int _depth = -1;
+        private string _property;
+        private string _value;
+        private StringBuilder _sb;
+        private JsonToken _lastToken;
+        private int _size;
+
+        public JReader()
+        {
+            _size = 256;
+        }
+
+        public JReader(int size)
+        {
+            _size = size;
+        }
+
+        public Dictionary<string, JPair> Deserialize(string json, int size)
+        {
+            _params = new Dictionary<string, JPair>(size);
+            _sr = new StringReader(json);
+            _jd = new JsonReader(_sr);
+            while (_jd.Read())
+            {
+                var tokenType = _jd.TokenType;
+                switch (tokenType)
+                {
+                    case JsonToken.StartObject:
+                        _depth++;
+                        if (_depth == 1)
+                        {
+                            _sb = new StringBuilder(_size);
+                            _sb.Append("{");
+                        }
+                        else if (_depth > 1)
+                        {
+                            _sb.Append("{");
+                        }
+                        _lastToken = tokenType;
+                        break;
+                    case JsonToken.EndObject:
+                        _depth--;
+                        if (_depth == 0)
+                        {
+                            _sb.Append("}");
+                            _value = _sb.ToString();
+                            _params.Add(_property, new JPair(_value, _depth));
+                        }
+                        else if (_depth > 0)
+                        {
+                            _sb.Append("}");
+                        }
+                        _lastToken = tokenType;
+                        break;
+                    case JsonToken.PropertyName:
+                        if (_depth == 0)
+                            _property = _jd.Value.ToString();
+                        else
+                        {
+                            if (_lastToken != JsonToken.StartObject)
+                                _sb.Append(",");
+                            _sb.Append("\"");
+                            _sb.Append(_jd.Value as string);
+                            _sb.Append("\"");
+                            _sb.Append(":");
+                        }
+                        _lastToken = tokenType;
+                        break;
+                    case JsonToken.String:
+                        _value = _jd.Value as string;
+                        if (_depth == 0)
+                            _params.Add(_property, new JPair(_value, _depth));
+                        else
+                        {
+                            _sb.Append("\"");
+                            _sb.Append(_jd.Value);
+                            _sb.Append("\"");
+                        }
+                        _lastToken = tokenType;
+                        break;
+                    case JsonToken.Integer:
+                    case JsonToken.Float:
+                    case JsonToken.Boolean:
+                    case JsonToken.Null:
+                    case JsonToken.Undefined:
+                        _value = _jd.Value == null ? null : _jd.Value.ToString();
+                        if (_depth == 0)
+                            _params.Add(_property, new JPair(_value, _depth));
+                        else
+                        {
+                            _sb.Append(_jd.Value);
+                        }
+                        _lastToken = tokenType;
+                        break;
+                }
+            }
+            return _params;
+        }
+    }
+
+    public class JPair
+    {
+        private string _value;
+        private int _depth;
+
+        public string Value
+        {
+            get { return _value; }
+        }
+
+        public int Depth
+        {
+            get { return _depth; }
+        }
+
+        public JPair(string value, int depth)
+        {
+            _depth = depth;
+            _value = value;
+        }
+
+    }
+}

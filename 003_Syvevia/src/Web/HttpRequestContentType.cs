@@ -1,0 +1,12 @@
+using System.Web;
+
+namespace Syvevia.Web
+{
+    public enum HttpRequestContentType
+    {
+        Unknown,
+        Json,
+        Form,
+        QueryString
+    }
+}

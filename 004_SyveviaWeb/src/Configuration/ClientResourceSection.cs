@@ -1,0 +1,28 @@
+using System.Configuration;
+
+namespace Syvevia.Web.Configuration
+{
+    /// <summary>
+    /// Defines a section in our web.config element to specify parameters for handling client resources.
+    /// </summary>
+    public sealed class ClientResourceSection : ConfigurationSection
+    {
+        /// <summary>
+        /// Gets a list of JavaScript files that should be concatenated together.
+        /// </summary>
+        [ConfigurationProperty("js", IsDefaultCollection = true)]
+        public ClientResourceGroupCollection JavaScript
+        {
+            get { return this["js"] as ClientResourceGroupCollection; }
+        }
+
+        /// <summary>
+        /// Gets a list of CSS files that should be concatenated together.
+        /// </summary>
+        [ConfigurationProperty("css", IsDefaultCollection = true)]
+        public ClientResourceGroupCollection Css
+        {
+            get { return this["css"] as ClientResourceGroupCollection; }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Syvevia.Web {
+    public interface IClientResource {
+        string Path { get; set; }
+    }
+}

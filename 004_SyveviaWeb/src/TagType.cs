@@ -1,0 +1,6 @@
+namespace Syvevia.Web {
+    public enum TagType {
+        Normal = 1,
+        SelfClosing = 2,
+    }
+}

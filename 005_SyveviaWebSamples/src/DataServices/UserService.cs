@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+using Syvevia.Web;
+
+namespace Syvevia.Web.Samples.DataServices
+{
+    /// <summary>
+    /// This is an example of how to create an Syvevia.NET data service.
+    /// </summary>
+    public class UserService : AsyncDataService
+    {
+        [DataServiceMethod(CacheDuration=3600, ResponseContentType = HttpResponseContentType.ApplicationJson, CacheMode = Caching.CacheMode.ClientAndServer)]
+        public User GetUser(uint Id)
+        {
+            //here is just a dummy test
+            User user = new User();
+            user.Id = Id;
+            user.Name = "Jordan Example";
+            user.Job = "student";
+            user.School = "Riverside Academy";
+
+            return user;
+        }
+
+        [DataServiceMethod(ResponseContentType = HttpResponseContentType.ApplicationXml, CacheMode = Caching.CacheMode.ClientOnly, CacheDuration = 3600)]
+        public string SayHi(string Name)
+        {
+            return "Hi " + Name + "! Thanks for using Syvevia.NET";
+        }
+
+        /// <summary>
+        /// Remove cache
+        /// </summary>
+        public void RemoveCache()
+        {
+            Dictionary<string, string> dic = new Dictionary<string, string>();
+            dic.Add("Id", "1");
+      
+            string ClientCacheKey = this.CacheProvider.GetCacheKey(dic, this.FullTypeName, "GetUser", this.CompressionEncoding, null);
+            this.CacheProvider.RemoveCache(ClientCacheKey, this.Context, this.CacheProvider.DefaultCacheDirectory);
+        }
+    }
+
+    public class User
+    {
+        public uint Id{get;set;}
+
+        public string Name { get; set; }
+
+        public string Job { get; set; }
+
+        public string School { get; set; }
+    }
+}
