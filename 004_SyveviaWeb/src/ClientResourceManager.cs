@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using System.Web;
-using Syvevia.Utilities;
+using Syvevia.Utils;
 using Syvevia.Web.Configuration;
 
 namespace Syvevia.Web{

@@ -10,7 +10,7 @@ using Syvevia.Compression;
 using Syvevia.Extensions.Methods;
 using Syvevia.Serialization;
 using Syvevia.Serialization.Json;
-using Syvevia.Utilities;
+using Syvevia.Utils;
 using Syvevia.Web.Caching;
 using System.IO;
 

@@ -26,7 +26,7 @@ namespace Syvevia.Components
             _cssConfig = _setting.CSS;
             _cssConfigCount = _cssConfig.Count;
 
-            _combineJavaScripts = _jsConfig.Combine;
+            _combineJavaScripts = _jsConfig.CombineScripts;
             _combineCSS = _cssConfig.Combine;
 
             _combineJavaScripts = false;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Syvevia.Interfaces
+namespace Syvevia.Serialization
 {
     /// <summary>
     /// Interface for classes that can serialize data for sending to client.

@@ -1,9 +1,11 @@
 using Syvevia.Interfaces;
 using Newtonsoft.Json;
+using System.Collections.Generic;
+using Syvevia.Serialization.Json;
 
 namespace Syvevia.Serialization
 {
-    class JSerializer : IJsonSerializer
+    class JSerializer : IJsonSerializer, IJsonParameterSerializer
     {
         private JsonSerializer _serializer;
 
@@ -20,7 +22,7 @@ namespace Syvevia.Serialization
         public object Deserialize(string json, System.Type type)
         {
             System.IO.StringReader reader = new System.IO.StringReader(json);
-            JsonReader jsonReader = new JsonReader(reader);
+            JsonReader jsonReader = new JsonTextReader(reader);
 
             return _serializer.Deserialize(jsonReader, type);
         }
@@ -31,6 +33,18 @@ namespace Syvevia.Serialization
             _serializer.Serialize(writer, value);
 
             return writer.ToString();
+        }
+
+        public Dictionary<string, string> Deserialize(string json, int count)
+        {
+            var pairs = new JReader().Deserialize(json, count);
+            var values = new Dictionary<string, string>(pairs.Count);
+            foreach (var pair in pairs)
+            {
+                values.Add(pair.Key, pair.Value.Value);
+            }
+
+            return values;
         }
     }
 }

@@ -54,19 +54,19 @@ namespace Syvevia.Settings
 
         protected override ConfigurationElement CreateNewElement()
         {
-            return new ScriptElement();
+            return new ClientResourceElement();
         }
 
-        public void Add(ScriptElement element)
+        public void Add(ClientResourceElement element)
         {
             BaseAdd(element);
         }
 
         public override ConfigurationElementCollectionType CollectionType => ConfigurationElementCollectionType.BasicMap;
 
-        public ScriptElement this[int index]
+        public ClientResourceElement this[int index]
         {
-            get { return (ScriptElement)BaseGet(index); }
+            get { return (ClientResourceElement)BaseGet(index); }
             set
             {
                 if (BaseGet(index) != null)
@@ -79,25 +79,28 @@ namespace Syvevia.Settings
 
         protected override object GetElementKey(ConfigurationElement element)
         {
-            return (element as ScriptElement).Path;
+            return (element as ClientResourceElement).Path;
         }
     }
 
     public sealed class CSSCollection : ConfigurationElementCollection
     {
+        [ConfigurationProperty("combine", DefaultValue = false)]
+        public bool Combine => (bool)this["combine"];
+
         protected override string ElementName => "script";
 
         protected override ConfigurationElement CreateNewElement()
         {
-            return new ScriptElement();
+            return new ClientResourceElement();
         }
 
         public override ConfigurationElementCollectionType CollectionType => ConfigurationElementCollectionType.BasicMap;
 
 
-        public ScriptElement this[int index]
+        public ClientResourceElement this[int index]
         {
-            get { return (ScriptElement)BaseGet(index); }
+            get { return (ClientResourceElement)BaseGet(index); }
             set
             {
                 if (BaseGet(index) != null)
@@ -111,7 +114,7 @@ namespace Syvevia.Settings
 
         protected override object GetElementKey(ConfigurationElement element)
         {
-            return (element as ScriptElement).Path;
+            return (element as ClientResourceElement).Path;
         }
     }
 }

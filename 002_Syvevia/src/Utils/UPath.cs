@@ -19,5 +19,13 @@ namespace Syvevia.Utils
             
             return HttpContext.Current.Request.PhysicalApplicationPath + path.Substring(2).Replace("/", "\\");
         }
+
+        /// <summary>
+        /// Resolves an application-relative path ("~/...") to an application-absolute URL.
+        /// </summary>
+        public static string ResolvePath(string path)
+        {
+            return VirtualPathUtility.ToAbsolute(path);
+        }
     }
 }

@@ -60,6 +60,11 @@ namespace Syvevia.Utils
             return list;
         }
         
+        public static object ConvertTo(string value, TypeCode code)
+        {
+            return Convert.ChangeType(value, code, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static string DecodeUTF(string str)
         {
             string pattern = @"\\u[a-f0-9A-F]{4}";

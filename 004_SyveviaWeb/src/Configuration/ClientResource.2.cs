@@ -3,10 +3,7 @@ using System.Configuration;
 #pragma warning disable 1591
 
 namespace Syvevia.Web.Configuration {
-    public sealed class ClientResource : ConfigurationElement, IClientResource {
+    public sealed partial class ClientResource {
         public ClientResource() { }
-
-        [ConfigurationProperty("path")]
-        public string Path { get { return base["path"] as string; } set { base["path"] = value; } }
     }
 }

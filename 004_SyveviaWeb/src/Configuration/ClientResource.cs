@@ -5,7 +5,7 @@ namespace Syvevia.Web.Configuration
     /// <summary>
     /// Defines the properties of an element in our configuration section.
     /// </summary>
-    public sealed class ClientResource : ConfigurationElement, IClientResource
+    public sealed partial class ClientResource : ConfigurationElement, IClientResource
     {
         /// <summary>
         /// Gets the client resource path.

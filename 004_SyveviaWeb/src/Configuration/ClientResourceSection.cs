@@ -5,7 +5,7 @@ namespace Syvevia.Web.Configuration
     /// <summary>
     /// Defines a section in our web.config element to specify parameters for handling client resources.
     /// </summary>
-    public sealed class ClientResourceSection : ConfigurationSection
+    public sealed partial class ClientResourceSection
     {
         /// <summary>
         /// Gets a list of JavaScript files that should be concatenated together.
@@ -14,6 +14,7 @@ namespace Syvevia.Web.Configuration
         public ClientResourceGroupCollection JavaScript
         {
             get { return this["js"] as ClientResourceGroupCollection; }
+            set { this["js"] = value; }
         }
 
         /// <summary>
@@ -23,6 +24,7 @@ namespace Syvevia.Web.Configuration
         public ClientResourceGroupCollection Css
         {
             get { return this["css"] as ClientResourceGroupCollection; }
+            set { this["css"] = value; }
         }
     }
 }

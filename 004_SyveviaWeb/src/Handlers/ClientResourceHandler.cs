@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Web;
 using System.Web.Caching;
-using Syvevia.Utilities;
+using Syvevia.Utils;
 
 namespace Syvevia.Web.Handlers
 {
@@ -82,7 +82,7 @@ namespace Syvevia.Web.Handlers
 
                     if (encode)
                     {
-                        writable = UCompression.GZipCompress(Read(existingPaths, totalLength));
+                        writable = UHttp.GZipCompress(Read(existingPaths, totalLength));
                     }
                     else
                     {

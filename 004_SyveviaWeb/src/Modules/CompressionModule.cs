@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Web;
-using Syvevia.Utilities;
+using Syvevia.Utils;
 using Syvevia.Web.Configuration;
 
 namespace Syvevia.Web.Modules{

@@ -9,7 +9,7 @@ namespace Syvevia.Web.Samples.DataServices
     /// </summary>
     public class UserService : AsyncDataService
     {
-        [DataServiceMethod(CacheDuration=3600, ResponseContentType = HttpResponseContentType.ApplicationJson, CacheMode = Caching.CacheMode.ClientAndServer)]
+        [DataServiceMethod(CacheDuration=3600, ResponseContentType = HttpResponseContentType.Json, CacheMode = Caching.CacheMode.Memory | Caching.CacheMode.Disk)]
         public User GetUser(uint Id)
         {
             //here is just a dummy test
@@ -22,7 +22,7 @@ namespace Syvevia.Web.Samples.DataServices
             return user;
         }
 
-        [DataServiceMethod(ResponseContentType = HttpResponseContentType.ApplicationXml, CacheMode = Caching.CacheMode.ClientOnly, CacheDuration = 3600)]
+        [DataServiceMethod(ResponseContentType = HttpResponseContentType.Xml, CacheMode = Caching.CacheMode.Memory, CacheDuration = 3600)]
         public string SayHi(string Name)
         {
             return "Hi " + Name + "! Thanks for using Syvevia.NET";

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Reflection;
-using Syvevia.Utilities;
+using Syvevia.Utils;
 
 namespace Syvevia.Serialization.Json
 {
-    public class JParameterSerializer : IJsonParameterSerializer
+    public class JParameterSerializer
     {
         private JReader _rd;
         private IJsonSerializer _js;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Syvevia.Newtonsoft.Json;
+using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Text;
@@ -33,7 +33,7 @@ namespace Syvevia.Serialization.Json
         {
             _params = new Dictionary<string, JPair>(size);
             _sr = new StringReader(json);
-            _jd = new JsonReader(_sr);
+            _jd = new JsonTextReader(_sr);
             while (_jd.Read())
             {
                 var tokenType = _jd.TokenType;

@@ -1,0 +1,5 @@
+namespace Syvevia.Compression {
+    public interface ICompressionProvider {
+        byte[] GZipCompress(byte[] data);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syvevia.Configuration {
+    /// <summary>
+    /// The syvevia.web/reflection section; it holds no settings.
+    /// </summary>
+    public sealed class ReflectionSection : BaseSection {
+    }
+}
