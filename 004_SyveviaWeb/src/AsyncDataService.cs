@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using Syvevia.Serialization;
 using Syvevia.Serialization.Json;
@@ -49,7 +50,7 @@ namespace Syvevia.Web
         /// <returns>An <see cref="IAsyncResult"/> that contains information about the status of the process.</returns>
         public IAsyncResult BeginProcessRequest(HttpContext context, AsyncCallback cb, object extraData)
         {
-            del = new AsyncTaskDelegate(ProcessRequest);
+            del = new AsyncTaskDelegate(ProcessRequestOnDelegateThread);
 
             return del.BeginInvoke(context, cb, extraData);
         }
@@ -64,6 +65,22 @@ namespace Syvevia.Web
         }
 
         #region Private Methods
+
+        /// <summary>
+        /// Runs <see cref="DataService.ProcessRequest"/> on the delegate's thread. Response.End() ends the request by aborting
+        /// that thread, so the abort is reset there and the request completes through <see cref="EndProcessRequest"/>.
+        /// </summary>
+        private void ProcessRequestOnDelegateThread(HttpContext context)
+        {
+            try
+            {
+                ProcessRequest(context);
+            }
+            catch (ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+        }
 
         private AsyncTaskDelegate del;
 

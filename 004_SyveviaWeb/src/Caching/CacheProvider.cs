@@ -285,7 +285,7 @@ namespace Syvevia.Web.Caching
 
         private string GetFilePath(string cacheKey, string dir)
         {
-            return dir + "\\" + cacheKey + CACHE_EXT;
+            return Path.Combine(dir, cacheKey + CACHE_EXT);
         }
     }
 }

@@ -1,0 +1,1 @@
+syvevia.app = function () { return "app"; };

@@ -1,0 +1,1 @@
+syvevia.page = "DataServiceSample";
