@@ -1,0 +1,36 @@
+using Xunit;
+
+namespace Syvevia.Tests
+{
+    /// <summary>
+    /// The jobs of the old Syvevia sample application (001) at /syvevia, through the running host.
+    /// </summary>
+    public class SyveviaSampleTests
+    {
+        [Fact]
+        public void PageListsCssThenConfiguredPageAndOwnScripts()
+        {
+            var html = Host.Text(Host.Get("/syvevia/DataServiceSample.aspx?js=/scripts/page.js"));
+
+            Assert.Contains(
+                "<link href=\"/syvevia/styles/common.css\" rel=\"stylesheet\" type=\"text/css\"/>\n" +
+                "<link href=\"/syvevia/styles/sample.css\" rel=\"stylesheet\" type=\"text/css\"/>\n" +
+                "<script src=\"/syvevia/scripts/common.js\" type=\"text/javascript\"></script>\n" +
+                "<script src=\"/syvevia/scripts/page.js\" type=\"text/javascript\"></script>\n" +
+                "<script src=\"/syvevia/scripts/sample.js\" type=\"text/javascript\"></script>\n", html.Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void DataServiceTakesJsonOrFormAndGzipsWhenAccepted()
+        {
+            const string service = "/syvevia/DataServices/UserService.ashx/SayHi";
+
+            Assert.Equal("\"Hi Cy! Thanks for trying my components\"", Host.Text(Host.Post(service, "{\"Name\":\"Cy\"}", "application/json")));
+            Assert.Equal("\"Hi Bob! Thanks for trying my components\"", Host.Text(Host.Post(service, "Name=Bob", "application/x-www-form-urlencoded")));
+
+            var gzipped = Host.Post(service, "Name=Bob", "application/x-www-form-urlencoded", gzip: true);
+            Assert.Contains("gzip", gzipped.Content.Headers.ContentEncoding);
+            Assert.Equal("\"Hi Bob! Thanks for trying my components\"", Host.Gunzip(gzipped));
+        }
+    }
+}
