@@ -28,6 +28,11 @@ namespace Syvevia.Tests
             return Send(new HttpRequestMessage(HttpMethod.Post, Url + path) { Content = new StringContent(body, Encoding.UTF8, contentType) }, gzip);
         }
 
+        public static HttpStatusCode Status(string path)
+        {
+            return Client.GetAsync(Url + path).Result.StatusCode;
+        }
+
         public static string Text(HttpResponseMessage response)
         {
             return response.Content.ReadAsStringAsync().Result;

@@ -1,3 +1,4 @@
+using System.Net;
 using Xunit;
 
 namespace Syvevia.Tests
@@ -18,6 +19,7 @@ namespace Syvevia.Tests
                 "<script src=\"/syvevia/scripts/common.js\" type=\"text/javascript\"></script>\n" +
                 "<script src=\"/syvevia/scripts/page.js\" type=\"text/javascript\"></script>\n" +
                 "<script src=\"/syvevia/scripts/sample.js\" type=\"text/javascript\"></script>\n", html.Replace("\r\n", "\n"));
+            Assert.Contains("<script src=\"/syvevia/scripts/a&amp;b.js\"", Host.Text(Host.Get("/syvevia/DataServiceSample.aspx?js=/scripts/a%26b.js")));
         }
 
         [Fact]
@@ -27,10 +29,17 @@ namespace Syvevia.Tests
 
             Assert.Equal("\"Hi Cy! Thanks for trying my components\"", Host.Text(Host.Post(service, "{\"Name\":\"Cy\"}", "application/json")));
             Assert.Equal("\"Hi Bob! Thanks for trying my components\"", Host.Text(Host.Post(service, "Name=Bob", "application/x-www-form-urlencoded")));
+            Assert.Equal("\"Hi ! Thanks for trying my components\"", Host.Text(Host.Post(service, "Age=9", "application/x-www-form-urlencoded")));
 
             var gzipped = Host.Post(service, "Name=Bob", "application/x-www-form-urlencoded", gzip: true);
             Assert.Contains("gzip", gzipped.Content.Headers.ContentEncoding);
             Assert.Equal("\"Hi Bob! Thanks for trying my components\"", Host.Gunzip(gzipped));
+        }
+
+        [Fact]
+        public void DataServiceAnswersNotFoundForMethodsWithoutItsAttribute()
+        {
+            Assert.Equal(HttpStatusCode.NotFound, Host.Status("/syvevia/DataServices/UserService.ashx/ToString"));
         }
     }
 }

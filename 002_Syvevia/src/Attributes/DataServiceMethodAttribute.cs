@@ -25,7 +25,7 @@ namespace Syvevia.Attributes
         {
             _cacheResult = cacheResult;
             _inputType = inputType;
-            _cacheDuration = absoluteCacheDuration;
+            _cacheDuration = slidingCache ? slidingCacheDuration : absoluteCacheDuration;
             _slidingCache = slidingCache;
         }
 

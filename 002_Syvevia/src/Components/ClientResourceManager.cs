@@ -60,7 +60,7 @@ namespace Syvevia.Components
 
                 if (path != null)
                 {
-                    path = path.ToLower().Insert(0, "~");
+                    path = HttpUtility.HtmlAttributeEncode(path.ToLower()).Insert(0, "~");
                     _jsList.Add(path);
                 }
             }

@@ -119,6 +119,10 @@ namespace Syvevia.Components
             if (method == null)
             {
                 method = _handlerType.GetMethod(_methodName);
+                if (method == null || !method.IsDefined(typeof(DataServiceMethodAttribute), false))
+                {
+                    throw new HttpException(404, "Not Found");
+                }
                 _context.Cache.Insert(cacheKey, method, null, System.Web.Caching.Cache.NoAbsoluteExpiration,
                     TimeSpan.FromDays(1), System.Web.Caching.CacheItemPriority.High, null);
             }
@@ -188,8 +192,8 @@ namespace Syvevia.Components
                 }
             }
 
-            var resultCacheKey = parameter != null
-                ? parameter.GetCacheKey(_fullMethodName, _request.Form) : _fullMethodName + "result";
+            var resultCacheKey = (parameter != null
+                ? parameter.GetCacheKey(_fullMethodName, _request.Form) : _fullMethodName + "result") + useGZip;
             object result = null;
             if (attr.CacheResult)
             {
@@ -234,6 +238,10 @@ namespace Syvevia.Components
             }
             else
             {
+                if (useGZip)
+                {
+                    _response.AppendHeader("Content-Encoding", "gzip");
+                }
                 _response.BinaryWrite(result as byte[]);
                 _response.End();
             }

@@ -61,7 +61,7 @@ namespace Syvevia.Controls
 
             writer.Write(_scriptManager.GenerateTags());
             
-            writer.Close();
+            writer.Flush();
         }
     }
 }

@@ -28,6 +28,10 @@ namespace Syvevia.Handlers
             var queryString = _request.QueryString;
            
             string path = queryString["p"];
+            if (path == null)
+            {
+                throw new HttpException(404, "Not Found");
+            }
             string path_plus_isGZip = null;
             int length = 0;
             ContentType contentType = GetContentType(queryString["t"]);
@@ -54,7 +58,7 @@ namespace Syvevia.Handlers
                     for (int i = 0; i < numberOfPaths; i++)
                     {
                         path = paths[i];
-                        resolvedPath = GetPath(path, out isFicitious, out length);
+                        resolvedPath = GetPath(path, contentType, out isFicitious, out length);
                         
                         if (isFicitious)
                         {
@@ -79,7 +83,7 @@ namespace Syvevia.Handlers
                 }
                 else
                 {
-                    resolvedPath = GetPath(path, out isFicitious, out length);
+                    resolvedPath = GetPath(path, contentType, out isFicitious, out length);
 
                     if (isFicitious)
                     {
@@ -87,7 +91,7 @@ namespace Syvevia.Handlers
                         content = isGZip ? UHttp.GZipCompress(data) : data;
                     }
                     else
-                        return;
+                        throw new HttpException(404, "Not Found");
                 }
             }
 
@@ -125,13 +129,15 @@ namespace Syvevia.Handlers
             }
         }
 
-        private string GetPath(string path, out bool ifExists, out int length)
+        private string GetPath(string path, ContentType type, out bool ifExists, out int length)
         {
             path = UPath.ResolveFullFilePath(path);
 
-            var miniPath = Path.ChangeExtension(path, ".min.js");
+            var extension = type == ContentType.JavaScript ? ".js" : ".css";
+            var miniPath = Path.ChangeExtension(path, ".min" + extension);
+            var isAllowed = extension.Equals(Path.GetExtension(path), StringComparison.OrdinalIgnoreCase);
 
-            if (File.Exists(miniPath))
+            if (isAllowed && File.Exists(miniPath))
             {
                 var fileInfo = new FileInfo(miniPath);
                 length = (int)fileInfo.Length;
@@ -141,7 +147,7 @@ namespace Syvevia.Handlers
             }
             else
             {
-                if (File.Exists(path))
+                if (isAllowed && File.Exists(path))
                 {
                     var fileInfo = new FileInfo(path);
                     length = (int)fileInfo.Length;

@@ -19,6 +19,10 @@ namespace Syvevia.Handlers
             var request = context.Request;
             var response = context.Response;
             string path = request.QueryString["p"];
+            if (path == null)
+            {
+                throw new HttpException(404, "Not Found");
+            }
             string outputPath = string.Empty;
             int contentLength = 0;
             bool useGZip = IsGZipSupported(request);
@@ -81,7 +85,7 @@ namespace Syvevia.Handlers
             }
             else
             {
-                cacheKey = "ScriptHandler_combinedJavaScripts" + useGZip;
+                cacheKey = "ScriptHandler_combinedJavaScripts" + path + useGZip;
                 buffer = context.Cache[cacheKey] as byte[];
 
                 if (buffer != null)
@@ -120,13 +124,16 @@ namespace Syvevia.Handlers
                     buffer = GZipMemory(buffer);
                 }
 
-                context.Cache.Add(cacheKey,
-                    buffer,
-                    new CacheDependency(outputPaths),
-                    DateTime.UtcNow.AddDays(10),
-                    Cache.NoSlidingExpiration,
-                    CacheItemPriority.High,
-                    null);
+                if (!outputPaths.Contains(null))
+                {
+                    context.Cache.Add(cacheKey,
+                        buffer,
+                        new CacheDependency(outputPaths),
+                        DateTime.UtcNow.AddDays(10),
+                        Cache.NoSlidingExpiration,
+                        CacheItemPriority.High,
+                        null);
+                }
 
                 response.BinaryWrite(buffer);
                 response.End();
@@ -138,8 +145,9 @@ namespace Syvevia.Handlers
             path = UPath.ResolveFullFilePath(path);
 
             var minPath = Path.ChangeExtension(path, ".min.js");
+            var isAllowed = ".js".Equals(Path.GetExtension(path), StringComparison.OrdinalIgnoreCase);
 
-            if (File.Exists(minPath))
+            if (isAllowed && File.Exists(minPath))
             {
                 var fileInfo = new FileInfo(minPath);
                 length = (int)fileInfo.Length;
@@ -148,7 +156,7 @@ namespace Syvevia.Handlers
                 return minPath;
             }
 
-            if (File.Exists(path))
+            if (isAllowed && File.Exists(path))
             {
                 var fileInfo = new FileInfo(path);
                 length = (int)fileInfo.Length;
@@ -179,6 +187,10 @@ namespace Syvevia.Handlers
             for (int i = 0; i < count; i++)
             {
                 path = paths[i];
+                if (path == null)
+                {
+                    continue;
+                }
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     length = (int)fs.Length;

@@ -60,7 +60,7 @@ namespace Syvevia.Script
                 scriptPath = HttpContext.Current.Request.QueryString["js"];
                 if (scriptPath != null)
                 {
-                    scriptPath = scriptPath.ToLower().Insert(0, "~");
+                    scriptPath = HttpUtility.UrlEncode(scriptPath.ToLower()).Insert(0, "~");
                     _jsList.Add(scriptPath);
                 }
             }
@@ -111,7 +111,7 @@ namespace Syvevia.Script
             for (int i = 0; i < cssCount; i++)
             {
                 path = GenerateCSSUrl(_cssList[i]);
-                sb.AppendLine("<link href=\"" + path + "\"rel=\"stylesheet\" type=\"text/css\"/>");
+                sb.AppendLine("<link href=\"" + path + "\" rel=\"stylesheet\" type=\"text/css\"/>");
             }
 
             return sb.ToString();

@@ -37,7 +37,7 @@ namespace Syvevia.Serialization
                     CacheItemPriority.High,
                     null);
             
-            return o as IParameter;
+            return (o as IParameter).Clone() as IParameter;
         }
 
         private PropertyInfo[] GetPropertyInfo(Type inputType, HttpContext context)

@@ -15,7 +15,7 @@ namespace Syvevia.Settings
             }
         }
 
-        [ConfigurationProperty("js", IsDefaultCollection = true)]
+        [ConfigurationProperty("js")]
         public JavaScriptCollection JavaScripts
         {
             get
@@ -24,7 +24,7 @@ namespace Syvevia.Settings
             }
         }
 
-        [ConfigurationProperty("css", IsDefaultCollection = true)]
+        [ConfigurationProperty("css")]
         public CSSCollection CSS
         {
             get

@@ -8,13 +8,13 @@ namespace Syvevia.Settings
 
         public static ScriptSetting Setting => _scriptSetting;
 
-        [ConfigurationProperty("js", IsDefaultCollection = true)]
+        [ConfigurationProperty("js")]
         public JavaScriptCollection JavaScripts
         {
             get { return (JavaScriptCollection)this["js"]; }
         }
 
-        [ConfigurationProperty("css", IsDefaultCollection = true)]
+        [ConfigurationProperty("css")]
         public CSSCollection CSS
         {
             get { return (CSSCollection)this["css"]; }

@@ -13,11 +13,12 @@ namespace Syvevia.Utils
         /// 解析标准路径为文件绝对路径
         /// </summary>
         /// <param name="path">标准路径</param>
-        /// <returns></returns>
+        /// <returns>The full file path, or null where it lies outside the application folder.</returns>
         public static string ResolveFullFilePath(string path)
         {
-            
-            return HttpContext.Current.Request.PhysicalApplicationPath + path.Substring(2).Replace("/", "\\");
+            var root = HttpContext.Current.Request.PhysicalApplicationPath;
+            path = System.IO.Path.GetFullPath(root + path.Substring(2).Replace("/", "\\"));
+            return path.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? path : null;
         }
 
         /// <summary>

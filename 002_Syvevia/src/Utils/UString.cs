@@ -45,7 +45,7 @@ namespace Syvevia.Utils
                 if (delimiterIndex != -1)
                 {
                     temp = str.Substring(currentIndex, delimiterIndex - currentIndex);
-                    currentIndex = delimiterIndex + 1;
+                    currentIndex = delimiterIndex + delimiter.Length;
                 }
                 else
                 {
@@ -77,7 +77,7 @@ namespace Syvevia.Utils
         private static string DecodeUTFReplaceHandler(Match m)
         {
             int charCode = Int32.Parse(m.Value.Substring(2, 4), System.Globalization.NumberStyles.HexNumber);
-            return Char.ConvertFromUtf32(charCode);
+            return ((char)charCode).ToString();
         }
     }
 }
