@@ -85,6 +85,11 @@ namespace Syvevia.Tests
             Assert.Equal("Samples.UserService.GetUser&Id=1&q=a+b&ce=None", Plugins.CacheKeys.GetCacheKey(json, type, "GetUser", CompressionEncoding.None, null));
             Assert.Equal("Samples.UserService.GetUser&Id=1&ce=None", Plugins.CacheKeys.GetCacheKey(query, type, "GetUser", CompressionEncoding.None, new[] { "Id" }));
             Assert.Equal("Samples.UserService.GetUser&Id=1&ce=None", Plugins.CacheKeys.GetCacheKey(json, type, "GetUser", CompressionEncoding.None, new[] { "Id" }));
+
+            var paths = new NameValueCollection { { "Id", "a/b" }, { "c/d", "1" } };
+            Assert.Equal("Samples.UserService.GetUser&Id=a%2fb&c%2fd=1&ce=None", Plugins.CacheKeys.GetCacheKey(paths, type, "GetUser", CompressionEncoding.None, null));
+            Assert.Equal("Samples.UserService.GetUser&Id=a%2fb&ce=None", Plugins.CacheKeys.GetCacheKey(paths, type, "GetUser", CompressionEncoding.None, new[] { "Id" }));
+            Assert.Equal("Samples.UserService.GetUser&c%2fd=1&ce=None", Plugins.CacheKeys.GetCacheKey(new Dictionary<string, string> { { "c/d", "1" } }, type, "GetUser", CompressionEncoding.None, null));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -38,6 +39,24 @@ namespace Syvevia.Tests
         }
 
         [Fact]
+        public void ResourceHandlerServesOnlyFilesOfTheRequestedTypeAndTheirMinifiedForm()
+        {
+            var minified = Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/print.min.css");
+            File.WriteAllText(minified, "p{}");
+            try
+            {
+                Assert.Equal("p{}", Host.Text(Host.Get("/res.axd?t=css&p=~/Styles/print.css")));
+            }
+            finally
+            {
+                File.Delete(minified);
+            }
+
+            var css = Host.Text(Host.Get("/res.axd?t=css&p=~/Scripts/base.js&p=~/Styles/print.css"));
+            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/print.css")), css);
+        }
+
+        [Fact]
         public void QueryStringCallAnswersJson()
         {
             var response = Host.Get(UserService + "GetUser?Id=1");
@@ -61,6 +80,12 @@ namespace Syvevia.Tests
             var response = Host.Post(UserService + "GetUser", "{\"Id\":2}", "application/json");
 
             Assert.Equal("{\"Id\":2,\"Name\":\"Jordan Example\",\"Job\":\"student\",\"School\":\"Riverside Academy\"}", Host.Text(response));
+        }
+
+        [Fact]
+        public void MethodsWithoutTheDataServiceAttributeAreNotFound()
+        {
+            Assert.Equal(HttpStatusCode.NotFound, Host.Status(UserService + "ToString"));
         }
 
         [Fact]

@@ -227,6 +227,10 @@ namespace Syvevia.Web
             if (method == null)
             {
                 method = _handlerType.GetMethod(_methodName);
+                if (method == null || !method.IsDefined(typeof(DataServiceMethodAttribute), false))
+                {
+                    throw new HttpException(404, "Not Found");
+                }
                 CacheInternal(mkey, method);
             }
 
@@ -447,7 +451,7 @@ namespace Syvevia.Web
                 #endregion
             }
 
-            return Encoding.UTF8.GetBytes(output);
+            return Encoding.UTF8.GetBytes(output ?? Convert.ToString(result));
         }
 
         private void SetResponse(HttpResponseContentType contentType)

@@ -121,7 +121,7 @@ namespace Syvevia.Web.Caching
                     sb.Append('&');
                     sb.Append(key);
                     sb.Append('=');
-                    sb.Append(HttpUtility.UrlEncode(paramList[key]));
+                    sb.Append(HttpUtility.UrlEncode(paramList.ContainsKey(key) ? paramList[key] : null));
                 }
 
                 sb.Append("&ce=");
@@ -139,7 +139,7 @@ namespace Syvevia.Web.Caching
             foreach (var param in paramList)
             {
                 stringBuilder.Append('&');
-                stringBuilder.Append(param.Key);
+                stringBuilder.Append(HttpUtility.UrlEncode(param.Key));
                 stringBuilder.Append('=');
                 stringBuilder.Append(HttpUtility.UrlEncode(param.Value));
             }
@@ -175,7 +175,7 @@ namespace Syvevia.Web.Caching
                     sb.Append('&');
                     sb.Append(key);
                     sb.Append('=');
-                    sb.Append(paramList[key]);
+                    sb.Append(HttpUtility.UrlEncode(paramList[key]));
                 }
 
                 sb.Append("&ce=");
@@ -195,7 +195,7 @@ namespace Syvevia.Web.Caching
                 string key = paramList.GetKey(i);
 
                 stringBuilder.Append('&');
-                stringBuilder.Append(key);
+                stringBuilder.Append(HttpUtility.UrlEncode(key));
                 stringBuilder.Append('=');
                 stringBuilder.Append(HttpUtility.UrlEncode(paramList.Get(i)));
             }

@@ -10,7 +10,7 @@ namespace Syvevia.Web.Configuration
         /// <summary>
         /// Gets a list of JavaScript files that should be concatenated together.
         /// </summary>
-        [ConfigurationProperty("js", IsDefaultCollection = true)]
+        [ConfigurationProperty("js")]
         public ClientResourceGroupCollection JavaScript
         {
             get { return this["js"] as ClientResourceGroupCollection; }
@@ -20,7 +20,7 @@ namespace Syvevia.Web.Configuration
         /// <summary>
         /// Gets a list of CSS files that should be concatenated together.
         /// </summary>
-        [ConfigurationProperty("css", IsDefaultCollection = true)]
+        [ConfigurationProperty("css")]
         public ClientResourceGroupCollection Css
         {
             get { return this["css"] as ClientResourceGroupCollection; }

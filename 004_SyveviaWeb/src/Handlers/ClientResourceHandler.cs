@@ -39,6 +39,10 @@ namespace Syvevia.Web.Handlers
             var query = _request.QueryString;
 
             string path = query["p"];
+            if (path == null)
+            {
+                throw new HttpException(404, "Not Found");
+            }
             var type = GetContentType(query["t"]);
             bool encode = UHttp.IsGZipSupported(_request);
 
@@ -67,7 +71,7 @@ namespace Syvevia.Web.Handlers
 
                     bool exists;
 
-                    string realPath = GetPath(p, out exists, out temp);
+                    string realPath = GetPath(p, type, out exists, out temp);
 
                     if (exists)
                     {
@@ -111,7 +115,7 @@ namespace Syvevia.Web.Handlers
         /// <returns>the content type of the response</returns>
         private HttpResponseContentType GetContentType(string type)
         {
-            return type[0] == 'j' ? HttpResponseContentType.JavaScript : HttpResponseContentType.Css;
+            return !string.IsNullOrEmpty(type) && type[0] == 'j' ? HttpResponseContentType.JavaScript : HttpResponseContentType.Css;
         }
 
         /// <summary>
@@ -138,22 +142,25 @@ namespace Syvevia.Web.Handlers
         /// Determines where each concatenated path failed or succeeded.
         /// </summary>
         /// <param name="path">The requested concatenated path.</param>
+        /// <param name="type">The response's content type, whose file extension alone is served.</param>
         /// <param name="ifExists">Do any files we're trying to load exist?</param>
         /// <param name="contentLength">The total length of the combined set of files.</param>
         /// <returns>a full concatenated path to resolve to the local file storage</returns>
-        private string GetPath(string path, out bool ifExists, out int contentLength)
+        private string GetPath(string path, HttpResponseContentType type, out bool ifExists, out int contentLength)
         {
             string orig = _context.Server.MapPath(path);
-            string min = Path.ChangeExtension(orig, ".min.js");
+            string ext = type == HttpResponseContentType.JavaScript ? ".js" : ".css";
+            string min = Path.ChangeExtension(orig, ".min" + ext);
+            bool allowed = ext.Equals(Path.GetExtension(orig), StringComparison.OrdinalIgnoreCase);
 
-            if (File.Exists(min))
+            if (allowed && File.Exists(min))
             {
                 FileInfo info = new FileInfo(min);
                 contentLength = (int)info.Length;
                 ifExists = true;
                 return min;
             }
-            else if (File.Exists(orig))
+            else if (allowed && File.Exists(orig))
             {
                 FileInfo info = new FileInfo(orig);
                 contentLength = (int)info.Length;

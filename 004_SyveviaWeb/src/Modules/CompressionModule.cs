@@ -46,7 +46,7 @@ namespace Syvevia.Web.Modules{
             foreach(var ex in exts.Split(',')) {
 // ReSharper restore LoopCanBeConvertedToQuery
                 var item = ex.Trim();
-                if(item == ext) return true;
+                if(string.Equals(item, ext, StringComparison.OrdinalIgnoreCase)) return true;
             }
             return false;
         }

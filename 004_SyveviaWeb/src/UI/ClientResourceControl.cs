@@ -29,7 +29,7 @@ namespace Syvevia.Web.UI {
             try {
                 writer.Write(cjs.GetHtml());
             } finally {
-                writer.Close();
+                writer.Flush();
             }
         }
     }

@@ -31,6 +31,7 @@ namespace Syvevia.Web.Samples.DataServices
         /// <summary>
         /// Remove cache
         /// </summary>
+        [DataServiceMethod]
         public void RemoveCache()
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
