@@ -46,6 +46,12 @@ namespace Syvevia.Tests
             Assert.Equal("7", pairs["id"]);
             Assert.Equal("{\"City\":\"Oslo\",\"Zip\":150}", pairs["address"]);
             Assert.Equal("True", pairs["active"]);
+
+            pairs = Plugins.ParameterSerializer.Deserialize("{\"ids\":[1,2],\"since\":\"2024-05-01T10:00:00\",\"address\":{\"City\":\"St \\\"Ives\\\"\",\"Open\":true,\"Note\":null}}", 3);
+
+            Assert.Equal("[1,2]", pairs["ids"]);
+            Assert.Equal("2024-05-01T10:00:00", pairs["since"]);
+            Assert.Equal("{\"City\":\"St \\\"Ives\\\"\",\"Open\":true,\"Note\":null}", pairs["address"]);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Syvevia.Serialization
 
         public object[] Map(Dictionary<string, string> paramList, ParameterInfo[] paramInfo, IJsonSerializer serializer)
         {
-            return Map(name => paramList[name], paramInfo, serializer);
+            return Map(name => paramList.ContainsKey(name) ? paramList[name] : null, paramInfo, serializer);
         }
 
         private static object[] Map(Func<string, string> getValue, ParameterInfo[] parameters, IJsonSerializer serializer)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using System.Text;
@@ -34,6 +35,7 @@ namespace Syvevia.Serialization.Json
             _params = new Dictionary<string, JPair>(size);
             _sr = new StringReader(json);
             _jd = new JsonTextReader(_sr);
+            _jd.DateParseHandling = DateParseHandling.None;
             while (_jd.Read())
             {
                 var tokenType = _jd.TokenType;
@@ -86,9 +88,7 @@ namespace Syvevia.Serialization.Json
                             _params.Add(_property, new JPair(_value, _depth));
                         else
                         {
-                            _sb.Append("\"");
-                            _sb.Append(_jd.Value);
-                            _sb.Append("\"");
+                            _sb.Append(JsonConvert.ToString(_value));
                         }
                         _lastToken = tokenType;
                         break;
@@ -102,8 +102,16 @@ namespace Syvevia.Serialization.Json
                             _params.Add(_property, new JPair(_value, _depth));
                         else
                         {
-                            _sb.Append(_jd.Value);
+                            _sb.Append(JsonConvert.ToString(_jd.Value));
                         }
+                        _lastToken = tokenType;
+                        break;
+                    case JsonToken.StartArray:
+                        _value = JToken.ReadFrom(_jd).ToString(Formatting.None);
+                        if (_depth == 0)
+                            _params.Add(_property, new JPair(_value, _depth));
+                        else
+                            _sb.Append(_value);
                         _lastToken = tokenType;
                         break;
                 }
