@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds, then serves both sample applications on 127.0.0.1 in the foreground until stopped:
-# SyveviaWebSamples (005) at / and the old Syvevia sample (001) at /syvevia,
+# SyveviaWebSamples (Web/Samples) at / and the old Syvevia sample (Samples) at /syvevia,
 # from fastcgi-mono-server4 behind nginx.
 # Usage: ./start.sh [port]    (default: $SYVEVIA_PORT, else 8080; FastCGI listens on port + 1)
 set -euo pipefail
@@ -38,7 +38,7 @@ CONF
 trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
 fastcgi-mono-server4 --socket=tcp:127.0.0.1:$fcgi --logfile="$run/fastcgi.log" \
-    --applications="/:$root/005_SyveviaWebSamples/src,/syvevia:$root/001_Syvevia/src" &
+    --applications="/:$root/Web/Samples,/syvevia:$root/Samples" &
 nginx -c "$run/nginx.conf" &
 echo "Serving on http://127.0.0.1:$port/ (logs in $run)"
 wait

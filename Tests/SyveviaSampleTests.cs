@@ -4,7 +4,7 @@ using Xunit;
 namespace Syvevia.Tests
 {
     /// <summary>
-    /// The jobs of the old Syvevia sample application (001) at /syvevia, through the running host.
+    /// The jobs of the old Syvevia sample application (Samples) at /syvevia, through the running host.
     /// </summary>
     public class SyveviaSampleTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Syvevia.Tests
 {
     /// <summary>
-    /// The jobs of the SyveviaWebSamples application (005) at /, through the running host.
+    /// The jobs of the SyveviaWebSamples application (Web/Samples) at /, through the running host.
     /// </summary>
     public class SyveviaWebSamplesTests
     {
@@ -30,18 +30,18 @@ namespace Syvevia.Tests
         {
             var js = Host.Get("/res.axd?t=js&p=~/Scripts/base.js&p=~/Scripts/missing.js&p=~/Scripts/app.js");
             Assert.Equal("application/x-javascript", js.Content.Headers.ContentType.MediaType);
-            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Scripts/base.js")) + File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Scripts/app.min.js")), Host.Text(js));
+            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "Web/Samples/Scripts/base.js")) + File.ReadAllText(Path.Combine(Host.Root, "Web/Samples/Scripts/app.min.js")), Host.Text(js));
 
             var css = Host.Get("/res.axd?t=css&p=~/Styles/site.css&p=~/Styles/print.css", gzip: true);
             Assert.Equal("text/css", css.Content.Headers.ContentType.MediaType);
             Assert.Contains("gzip", css.Content.Headers.ContentEncoding);
-            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/site.css")) + File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/print.css")), Host.Gunzip(css));
+            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "Web/Samples/Styles/site.css")) + File.ReadAllText(Path.Combine(Host.Root, "Web/Samples/Styles/print.css")), Host.Gunzip(css));
         }
 
         [Fact]
         public void ResourceHandlerServesOnlyFilesOfTheRequestedTypeAndTheirMinifiedForm()
         {
-            var minified = Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/print.min.css");
+            var minified = Path.Combine(Host.Root, "Web/Samples/Styles/print.min.css");
             File.WriteAllText(minified, "p{}");
             try
             {
@@ -53,7 +53,7 @@ namespace Syvevia.Tests
             }
 
             var css = Host.Text(Host.Get("/res.axd?t=css&p=~/Scripts/base.js&p=~/Styles/print.css"));
-            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "005_SyveviaWebSamples/src/Styles/print.css")), css);
+            Assert.Equal(File.ReadAllText(Path.Combine(Host.Root, "Web/Samples/Styles/print.css")), css);
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Syvevia.Tests
         [Fact]
         public void ResultsAreCachedOnDiskUntilRemoveCache()
         {
-            var cache = Path.Combine(Host.Root, "005_SyveviaWebSamples/src/__syveviawebcache/Syvevia.Web.Samples.DataServices.UserService.GetUser&Id=");
+            var cache = Path.Combine(Host.Root, "Web/Samples/__syveviawebcache/Syvevia.Web.Samples.DataServices.UserService.GetUser&Id=");
             Host.Get(UserService + "GetUser?Id=1");
             Host.Get(UserService + "GetUser?Id=2");
             Assert.True(File.Exists(cache + "1&ce=None.cache"));
