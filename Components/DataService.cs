@@ -129,7 +129,7 @@ namespace Syvevia.Components
             return method;
         }
 
-        private DataServiceMethodAttribute GetDataServiceMethodAttrbute(MethodInfo method)
+        private DataServiceMethodAttribute GetDataServiceMethodAttribute(MethodInfo method)
         {
             var cacheKey = _fullMethodName + "attr";
             var attr = _context.Cache[cacheKey] as DataServiceMethodAttribute;
@@ -175,7 +175,7 @@ namespace Syvevia.Components
             _handlerFullName = _handlerType.FullName;
             _fullMethodName = _handlerFullName + _methodName;
             var method = GetMethod();
-            var attr = GetDataServiceMethodAttrbute(method);
+            var attr = GetDataServiceMethodAttribute(method);
             IParameter parameter = null;
 
             //Handling input
@@ -212,17 +212,17 @@ namespace Syvevia.Components
 
                 try
                 {
-                    var vaue = _jsonSerializer.Serialize(result);
+                    var value = _jsonSerializer.Serialize(result);
                     byte[] content;
                     if (useGZip)
                     {
-                        content = UHttp.GZipCompress(Encoding.UTF8.GetBytes(vaue));
+                        content = UHttp.GZipCompress(Encoding.UTF8.GetBytes(value));
                         _response.AppendHeader("Content-Encoding", "gzip");
                         CacheResult(content, attr, resultCacheKey);
                     }
                     else
                     {
-                        content = Encoding.UTF8.GetBytes(vaue);
+                        content = Encoding.UTF8.GetBytes(value);
                         CacheResult(content, attr, resultCacheKey);
                     }
                     _response.BinaryWrite(content);

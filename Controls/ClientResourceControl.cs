@@ -22,7 +22,7 @@ namespace Syvevia.Controls
         List<ClientResource> _cssList = new List<ClientResource>(2);
         List<ClientResource> _jsList = new List<ClientResource>(3);
 
-        ClientResourceManager _scriptManager;
+        ClientResourceManager _resourceManager;
         
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public List<ClientResource> CSS
@@ -47,19 +47,19 @@ namespace Syvevia.Controls
             int jsCount = _jsList.Count;
             int cssCount = _cssList.Count;
 
-            _scriptManager = new ClientResourceManager(jsCount, cssCount);
+            _resourceManager = new ClientResourceManager(jsCount, cssCount);
             
             for (int i = 0; i < jsCount; i++)
             {
-                _scriptManager.AddJavaScript(_jsList[i].Path);
+                _resourceManager.AddJavaScript(_jsList[i].Path);
             }
 
             for (int i = 0; i < cssCount; i++)
             {
-                _scriptManager.AddCSS(_cssList[i].Path);
+                _resourceManager.AddCSS(_cssList[i].Path);
             }
 
-            writer.Write(_scriptManager.GenerateTags());
+            writer.Write(_resourceManager.GenerateTags());
             
             writer.Flush();
         }

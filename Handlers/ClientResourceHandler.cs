@@ -32,16 +32,16 @@ namespace Syvevia.Handlers
             {
                 throw new HttpException(404, "Not Found");
             }
-            string path_plus_isGZip = null;
+            string cacheKey = null;
             int length = 0;
             ContentType contentType = GetContentType(queryString["t"]);
             string resolvedPath;
             byte[] content = null;
-            bool isFicitious;
+            bool exists;
             bool isGZip = UHttp.IsGZipSupported(_request);
 
-            path_plus_isGZip = path + isGZip;
-            content = context.Cache[path_plus_isGZip] as byte[];
+            cacheKey = path + isGZip;
+            content = context.Cache[cacheKey] as byte[];
             
             SetResponse(contentType, isGZip);
 
@@ -53,27 +53,27 @@ namespace Syvevia.Handlers
                     int numberOfPaths = paths.Length;
                     string[] resolvedPaths = new string[numberOfPaths];
                     int totalLength = 0;
-                    bool isAnyFictitious = false;
+                    bool isAnyMissing = false;
 
                     for (int i = 0; i < numberOfPaths; i++)
                     {
                         path = paths[i];
-                        resolvedPath = GetPath(path, contentType, out isFicitious, out length);
+                        resolvedPath = GetPath(path, contentType, out exists, out length);
                         
-                        if (isFicitious)
+                        if (exists)
                         {
                             resolvedPaths[i] = resolvedPath;
                             totalLength += length;
                         }
                         else
-                            isAnyFictitious = true;
+                            isAnyMissing = true;
                     }
 
                     byte[] data = ReadJavaScripts(resolvedPaths, totalLength);
                     content = isGZip ? UHttp.GZipCompress(data) : data;
 
-                    if (!isAnyFictitious)
-                        context.Cache.Add(path_plus_isGZip,
+                    if (!isAnyMissing)
+                        context.Cache.Add(cacheKey,
                             content,
                             new System.Web.Caching.CacheDependency(resolvedPaths),
                             DateTime.UtcNow.AddDays(10),
@@ -83,9 +83,9 @@ namespace Syvevia.Handlers
                 }
                 else
                 {
-                    resolvedPath = GetPath(path, contentType, out isFicitious, out length);
+                    resolvedPath = GetPath(path, contentType, out exists, out length);
 
-                    if (isFicitious)
+                    if (exists)
                     {
                         byte[] data = ReadJavaScript(resolvedPath);
                         content = isGZip ? UHttp.GZipCompress(data) : data;
@@ -129,7 +129,7 @@ namespace Syvevia.Handlers
             }
         }
 
-        private string GetPath(string path, ContentType type, out bool ifExists, out int length)
+        private string GetPath(string path, ContentType type, out bool exists, out int length)
         {
             path = UPath.ResolveFullFilePath(path);
 
@@ -141,7 +141,7 @@ namespace Syvevia.Handlers
             {
                 var fileInfo = new FileInfo(miniPath);
                 length = (int)fileInfo.Length;
-                ifExists = true;
+                exists = true;
 
                 return miniPath;
             }
@@ -151,14 +151,14 @@ namespace Syvevia.Handlers
                 {
                     var fileInfo = new FileInfo(path);
                     length = (int)fileInfo.Length;
-                    ifExists = true;
+                    exists = true;
 
                     return path;
                 }
                 else
                 {
                     length = 0;
-                    ifExists = false;
+                    exists = false;
 
                     return path;
                 }
@@ -169,7 +169,7 @@ namespace Syvevia.Handlers
         {
             int length = paths.Length;
             string path = string.Empty;
-            int length2 = 0;
+            int fileLength = 0;
             int currentLength = 0;
             byte[] data = new byte[totalLength];
 
@@ -181,11 +181,11 @@ namespace Syvevia.Handlers
                 {
                     using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                     {
-                        length2 = (int)fs.Length;
-                        fs.Read(data, currentLength, length2);
+                        fileLength = (int)fs.Length;
+                        fs.Read(data, currentLength, fileLength);
                     }
 
-                    currentLength = length2 + currentLength;
+                    currentLength = fileLength + currentLength;
                 }
             }
 

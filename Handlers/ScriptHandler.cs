@@ -26,7 +26,7 @@ namespace Syvevia.Handlers
             string outputPath = string.Empty;
             int contentLength = 0;
             bool useGZip = IsGZipSupported(request);
-            bool ifExists;
+            bool exists;
             byte[] buffer;
 
             string cacheKey = string.Empty;
@@ -36,11 +36,11 @@ namespace Syvevia.Handlers
             {
                 path = request.QueryString["p"];
 
-                outputPath = GetPath(path, out ifExists, out contentLength);
+                outputPath = GetPath(path, out exists, out contentLength);
 
                 cacheKey = path + useGZip;
 
-                if (ifExists)
+                if (exists)
                 {
                     buffer = context.Cache[cacheKey] as byte[];
 
@@ -106,9 +106,9 @@ namespace Syvevia.Handlers
                 for (int i = 0; i < count; i++)
                 {
                     path = multiPath[i];
-                    outputPath = GetPath(path, out ifExists, out contentLength);
+                    outputPath = GetPath(path, out exists, out contentLength);
 
-                    if (ifExists)
+                    if (exists)
                     {
                         outputPaths[i] = outputPath;
                         totalLength += contentLength;
@@ -140,7 +140,7 @@ namespace Syvevia.Handlers
             }
         }
 
-        private string GetPath(string path, out bool ifExists, out int length)
+        private string GetPath(string path, out bool exists, out int length)
         {
             path = UPath.ResolveFullFilePath(path);
 
@@ -151,7 +151,7 @@ namespace Syvevia.Handlers
             {
                 var fileInfo = new FileInfo(minPath);
                 length = (int)fileInfo.Length;
-                ifExists = true;
+                exists = true;
 
                 return minPath;
             }
@@ -160,13 +160,13 @@ namespace Syvevia.Handlers
             {
                 var fileInfo = new FileInfo(path);
                 length = (int)fileInfo.Length;
-                ifExists = true;
+                exists = true;
 
                 return path;
             }
 
             length = 0;
-            ifExists = false;
+            exists = false;
             return path;
         }
 
@@ -181,7 +181,7 @@ namespace Syvevia.Handlers
             var count = paths.Length;
             var path = string.Empty;
             var length = 0;
-            var fileLength = 0;
+            var offset = 0;
             var buffer = new Byte[totalLength];
 
             for (int i = 0; i < count; i++)
@@ -194,9 +194,9 @@ namespace Syvevia.Handlers
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     length = (int)fs.Length;
-                    fs.Read(buffer, fileLength, length);
+                    fs.Read(buffer, offset, length);
                 }
-                fileLength = length + fileLength;
+                offset = length + offset;
             }
 
             return buffer;
@@ -241,15 +241,15 @@ namespace Syvevia.Handlers
 
         private static byte[] GZipMemory(byte[] buffer)
         {
-            var viewStateStream = new MemoryStream();
+            var memoryStream = new MemoryStream();
 
-            using (var compressingStream = new GZipStream(viewStateStream, CompressionMode.Compress))
+            using (var compressingStream = new GZipStream(memoryStream, CompressionMode.Compress))
             {
                 compressingStream.Write(buffer, 0, buffer.Length);
             }
 
-            var retVal = viewStateStream.ToArray();
-            viewStateStream.Close();
+            var retVal = memoryStream.ToArray();
+            memoryStream.Close();
 
             return retVal;
         }
@@ -257,14 +257,14 @@ namespace Syvevia.Handlers
         /// <summary>
         /// 客户端是否支持有效的GZip算法
         /// </summary>
-        /// <param name="q"></param>
+        /// <param name="request"></param>
         /// <returns></returns>
-        private static bool IsGZipSupported(HttpRequest q)
+        private static bool IsGZipSupported(HttpRequest request)
         {
             // Don't do anything if browser does not support gzip
             try
             {
-                var headers = q.Headers;
+                var headers = request.Headers;
                 for (var h = 0; h < headers.Count; h++)
                 {
                     var name = headers.GetKey(h);

@@ -20,11 +20,11 @@ namespace Syvevia.Serialization
         {
             string key = inputType.FullName + "type";
 
-            var mediumSize = context.Cache[key] as IParameter;
+            var prototype = context.Cache[key] as IParameter;
             
-            if (mediumSize != null)
+            if (prototype != null)
             {
-                return mediumSize.Clone() as IParameter;
+                return prototype.Clone() as IParameter;
             }
 
             object o = Activator.CreateInstance(inputType);
@@ -74,90 +74,90 @@ namespace Syvevia.Serialization
         {
             var obj = GetParameter(inputType, context);
             var info = GetPropertyInfo(inputType, context);
-            char mediumChar;
-            bool bigBool;
-            uint bigUInt;
-            int mediumInt;
-            byte mediumByte;
-            long bigLong;
-            ulong bigULong;
-            sbyte mediumSByte;
-            short mediumShort;
-            ushort bigUShort;
-            float bigFloat;
-            double bigDouble;
-            DateTime bigDateTime;
-            Decimal bigDecimal;
+            char charValue;
+            bool boolValue;
+            uint uintValue;
+            int intValue;
+            byte byteValue;
+            long longValue;
+            ulong ulongValue;
+            sbyte sbyteValue;
+            short shortValue;
+            ushort ushortValue;
+            float floatValue;
+            double doubleValue;
+            DateTime dateTimeValue;
+            Decimal decimalValue;
 
             foreach (PropertyInfo propertyInfo in info)
             {
-                var property = propertyInfo.PropertyType;
+                var propertyType = propertyInfo.PropertyType;
                 var name = propertyInfo.Name;
 
-                switch (Type.GetTypeCode(property))
+                switch (Type.GetTypeCode(propertyType))
                 {
                     case TypeCode.String:
                         SetPropertyValue(propertyInfo, obj, inputs[name]);
                         break;
                     case TypeCode.Char:
-                        char.TryParse(inputs[name], out mediumChar);
-                        SetPropertyValue(propertyInfo, obj, mediumChar);
+                        char.TryParse(inputs[name], out charValue);
+                        SetPropertyValue(propertyInfo, obj, charValue);
                         break;
                     case TypeCode.Boolean:
-                        bool.TryParse(inputs[name], out bigBool);
-                        SetPropertyValue(propertyInfo, obj, bigBool);
+                        bool.TryParse(inputs[name], out boolValue);
+                        SetPropertyValue(propertyInfo, obj, boolValue);
                         break;
                     case TypeCode.UInt32:
-                        uint.TryParse(inputs[name], out bigUInt);
-                        SetPropertyValue(propertyInfo, obj, bigUInt);
+                        uint.TryParse(inputs[name], out uintValue);
+                        SetPropertyValue(propertyInfo, obj, uintValue);
                         break;
                     case TypeCode.Int32:
-                        int.TryParse(inputs[name], out mediumInt);
-                        SetPropertyValue(propertyInfo, obj, mediumInt);
+                        int.TryParse(inputs[name], out intValue);
+                        SetPropertyValue(propertyInfo, obj, intValue);
                         break;
                     case TypeCode.Byte:
-                        byte.TryParse(inputs[name], out mediumByte);
-                        SetPropertyValue(propertyInfo, obj, mediumByte);
+                        byte.TryParse(inputs[name], out byteValue);
+                        SetPropertyValue(propertyInfo, obj, byteValue);
                         break;
                     case TypeCode.Int64:
-                        long.TryParse(inputs[name], out bigLong);
-                        SetPropertyValue(propertyInfo, obj, bigLong);
+                        long.TryParse(inputs[name], out longValue);
+                        SetPropertyValue(propertyInfo, obj, longValue);
                         break;
                     case TypeCode.UInt64:
-                        ulong.TryParse(inputs[name], out bigULong);
-                        SetPropertyValue(propertyInfo, obj, bigULong);
+                        ulong.TryParse(inputs[name], out ulongValue);
+                        SetPropertyValue(propertyInfo, obj, ulongValue);
                         break;
                     case TypeCode.SByte:
-                        sbyte.TryParse(inputs[name], out mediumSByte);
-                        SetPropertyValue(propertyInfo, obj, mediumSByte);
+                        sbyte.TryParse(inputs[name], out sbyteValue);
+                        SetPropertyValue(propertyInfo, obj, sbyteValue);
                         break;
                     case TypeCode.Int16:
-                        short.TryParse(inputs[name], out mediumShort);
-                        SetPropertyValue(propertyInfo, obj, mediumShort);
+                        short.TryParse(inputs[name], out shortValue);
+                        SetPropertyValue(propertyInfo, obj, shortValue);
                         break;
                     case TypeCode.UInt16:
-                        ushort.TryParse(inputs[name], out bigUShort);
-                        SetPropertyValue(propertyInfo, obj, bigUShort);
+                        ushort.TryParse(inputs[name], out ushortValue);
+                        SetPropertyValue(propertyInfo, obj, ushortValue);
                         break;
                     case TypeCode.Single:
-                        float.TryParse(inputs[name], out bigFloat);
-                        SetPropertyValue(propertyInfo, obj, bigFloat);
+                        float.TryParse(inputs[name], out floatValue);
+                        SetPropertyValue(propertyInfo, obj, floatValue);
                         break;
                     case TypeCode.Double:
-                        double.TryParse(inputs[name], out bigDouble);
-                        SetPropertyValue(propertyInfo, obj, bigDouble);
+                        double.TryParse(inputs[name], out doubleValue);
+                        SetPropertyValue(propertyInfo, obj, doubleValue);
                         break;
                     case TypeCode.DateTime:
                         DateTime.TryParseExact(inputs[name],
                             "yyyy-MM-dd HH:mm:ss",
                             CultureInfo.InvariantCulture,
                             DateTimeStyles.None,
-                            out bigDateTime);
-                        SetPropertyValue(propertyInfo, obj, bigDateTime);
+                            out dateTimeValue);
+                        SetPropertyValue(propertyInfo, obj, dateTimeValue);
                         break;
                     case TypeCode.Decimal:
-                        decimal.TryParse(inputs[name], out bigDecimal);
-                        SetPropertyValue(propertyInfo, obj, bigDecimal);
+                        decimal.TryParse(inputs[name], out decimalValue);
+                        SetPropertyValue(propertyInfo, obj, decimalValue);
                         break;
                 }
             }

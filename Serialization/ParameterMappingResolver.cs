@@ -12,11 +12,11 @@ namespace Syvevia.Serialization
     /// </summary>
     public class ParameterMappingResolver : IParameterMappingResolver, IJsonParameterMappingResolver
     {
-        private IJsonSerializer _js = new JSerializer();
+        private IJsonSerializer _serializer = new JSerializer();
 
         public object[] Map(NameValueCollection paramList, ParameterInfo[] paramInfo)
         {
-            return Map(name => paramList[name], paramInfo, _js);
+            return Map(name => paramList[name], paramInfo, _serializer);
         }
 
         public object[] Map(Dictionary<string, string> paramList, ParameterInfo[] paramInfo, IJsonSerializer serializer)

@@ -69,9 +69,9 @@ namespace Syvevia.Utils
         {
             string pattern = @"\\u[a-f0-9A-F]{4}";
             Regex regex = new Regex(pattern, RegexOptions.Compiled);
-            MatchEvaluator evalutor = new MatchEvaluator(DecodeUTFReplaceHandler);
+            MatchEvaluator evaluator = new MatchEvaluator(DecodeUTFReplaceHandler);
 
-            return regex.Replace(str, evalutor);
+            return regex.Replace(str, evaluator);
         }
 
         private static string DecodeUTFReplaceHandler(Match m)

@@ -42,9 +42,9 @@ namespace Syvevia.Web{
             PopulateWithJavaScript(sb);
 
             var context = HttpContext.Current;
-            var resx = context.Request.QueryString["js"];
-            if(resx != null) {
-                _html.Script("res.axd?t=js&p=~/" + HttpUtility.UrlEncode(resx), sb);
+            var pageScript = context.Request.QueryString["js"];
+            if(pageScript != null) {
+                _html.Script("res.axd?t=js&p=~/" + HttpUtility.UrlEncode(pageScript), sb);
             }
 
             PopulateWithCss(sb);

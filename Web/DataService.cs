@@ -251,7 +251,7 @@ namespace Syvevia.Web
             return paramInfo;
         }
 
-        private DataServiceMethodAttribute GetDataServiceMethodAttrbute(MethodInfo method)
+        private DataServiceMethodAttribute GetDataServiceMethodAttribute(MethodInfo method)
         {
             string akey = _fullMethodName + "attr";
             var attr = _cache.Get(akey) as DataServiceMethodAttribute;
@@ -545,7 +545,7 @@ namespace Syvevia.Web
             }
             else
             {
-                var attr = GetDataServiceMethodAttrbute(method);
+                var attr = GetDataServiceMethodAttribute(method);
 
                 bool cacheable = attr.CacheDuration > 0;
 

@@ -7,9 +7,9 @@ using Syvevia.Web;
 namespace Syvevia.Extensions.Methods {
     public static class HttpExtension {
         public static CompressionEncoding GetAcceptEncoding(this HttpRequest request) {
-            var acceptGzip = request.Headers.GetValue("Accept-Encoding");
+            var acceptEncoding = request.Headers.GetValue("Accept-Encoding");
             var encoding = CompressionEncoding.None;
-            if(acceptGzip.IndexOf("gzip", StringComparison.OrdinalIgnoreCase) >= 0) {
+            if(acceptEncoding.IndexOf("gzip", StringComparison.OrdinalIgnoreCase) >= 0) {
                 encoding = CompressionEncoding.GZip;
             }
             return encoding;

@@ -8,24 +8,24 @@ namespace Syvevia.Serialization.Json
 {
     public class JParameterSerializer
     {
-        private JReader _rd;
-        private IJsonSerializer _js;
+        private JReader _reader;
+        private IJsonSerializer _serializer;
 
         public JParameterSerializer(int length)
         {
-            _rd = new JReader(length);
-            _js = new JSerializer();
+            _reader = new JReader(length);
+            _serializer = new JSerializer();
         }
 
-        public JParameterSerializer(int length, IJsonSerializer js)
+        public JParameterSerializer(int length, IJsonSerializer serializer)
         {
-            _rd = new JReader(length);
-            _js = js;
+            _reader = new JReader(length);
+            _serializer = serializer;
         }
 
         public object[] Deserialize(string json, ParameterInfo[] parameters)
         {
-            var pairs = _rd.Deserialize(json, parameters.Length);
+            var pairs = _reader.Deserialize(json, parameters.Length);
             object[] obj = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
             {
@@ -37,7 +37,7 @@ namespace Syvevia.Serialization.Json
                 switch (code)
                 {
                     case TypeCode.Object:
-                        result = _js.Deserialize(pairs[name].Value, parameterType);
+                        result = _serializer.Deserialize(pairs[name].Value, parameterType);
                         break;
                     default:
                         result = UString.ConvertTo(pairs[name].Value, code);

@@ -10,7 +10,7 @@ namespace Syvevia.Serialization.Json
 {
     public class JReader : IJsonReader
     {
-        private JsonReader _jd;
+        private JsonReader _reader;
         private StringReader _sr;
         private Dictionary<string, JPair> _params;
         private int _depth = -1;
@@ -34,11 +34,11 @@ namespace Syvevia.Serialization.Json
         {
             _params = new Dictionary<string, JPair>(size);
             _sr = new StringReader(json);
-            _jd = new JsonTextReader(_sr);
-            _jd.DateParseHandling = DateParseHandling.None;
-            while (_jd.Read())
+            _reader = new JsonTextReader(_sr);
+            _reader.DateParseHandling = DateParseHandling.None;
+            while (_reader.Read())
             {
-                var tokenType = _jd.TokenType;
+                var tokenType = _reader.TokenType;
                 switch (tokenType)
                 {
                     case JsonToken.StartObject:
@@ -70,20 +70,20 @@ namespace Syvevia.Serialization.Json
                         break;
                     case JsonToken.PropertyName:
                         if (_depth == 0)
-                            _property = _jd.Value.ToString();
+                            _property = _reader.Value.ToString();
                         else
                         {
                             if (_lastToken != JsonToken.StartObject)
                                 _sb.Append(",");
                             _sb.Append("\"");
-                            _sb.Append(_jd.Value as string);
+                            _sb.Append(_reader.Value as string);
                             _sb.Append("\"");
                             _sb.Append(":");
                         }
                         _lastToken = tokenType;
                         break;
                     case JsonToken.String:
-                        _value = _jd.Value as string;
+                        _value = _reader.Value as string;
                         if (_depth == 0)
                             _params.Add(_property, new JPair(_value, _depth));
                         else
@@ -97,17 +97,17 @@ namespace Syvevia.Serialization.Json
                     case JsonToken.Boolean:
                     case JsonToken.Null:
                     case JsonToken.Undefined:
-                        _value = _jd.Value == null ? null : _jd.Value.ToString();
+                        _value = _reader.Value == null ? null : _reader.Value.ToString();
                         if (_depth == 0)
                             _params.Add(_property, new JPair(_value, _depth));
                         else
                         {
-                            _sb.Append(JsonConvert.ToString(_jd.Value));
+                            _sb.Append(JsonConvert.ToString(_reader.Value));
                         }
                         _lastToken = tokenType;
                         break;
                     case JsonToken.StartArray:
-                        _value = JToken.ReadFrom(_jd).ToString(Formatting.None);
+                        _value = JToken.ReadFrom(_reader).ToString(Formatting.None);
                         if (_depth == 0)
                             _params.Add(_property, new JPair(_value, _depth));
                         else

@@ -44,11 +44,11 @@ namespace Syvevia.Web.Handlers
                 throw new HttpException(404, "Not Found");
             }
             var type = GetContentType(query["t"]);
-            bool encode = UHttp.IsGZipSupported(_request);
+            bool useGZip = UHttp.IsGZipSupported(_request);
 
-            SetResponse(type, encode);
+            SetResponse(type, useGZip);
 
-            string cacheKey = path + encode;
+            string cacheKey = path + useGZip;
 
             byte[] writable = _context.Cache[cacheKey] as byte[];
 
@@ -60,31 +60,31 @@ namespace Syvevia.Web.Handlers
                 string[] existingPaths = new string[length];
 
                 int totalLength = 0;
-                bool ifMissing = false;
+                bool isAnyMissing = false;
 
                 // figure out which files exist under which extensions
                 for (int i = 0; i < length; i++)
                 {
-                    int temp = 0;
+                    int contentLength = 0;
 
                     string p = paths[i];
 
                     bool exists;
 
-                    string realPath = GetPath(p, type, out exists, out temp);
+                    string realPath = GetPath(p, type, out exists, out contentLength);
 
                     if (exists)
                     {
                         existingPaths[i] = realPath;
 
-                        totalLength += temp;
+                        totalLength += contentLength;
                     }
                     else
                     {
-                        ifMissing = true;
+                        isAnyMissing = true;
                     }
 
-                    if (encode)
+                    if (useGZip)
                     {
                         writable = UHttp.GZipCompress(Read(existingPaths, totalLength));
                     }
@@ -94,7 +94,7 @@ namespace Syvevia.Web.Handlers
                     }
                 }
 
-                if (!ifMissing)
+                if (!isAnyMissing)
                 {
                     _context.Cache.Add(cacheKey, writable, new CacheDependency(existingPaths), Cache.NoAbsoluteExpiration, TimeSpan.FromDays(7), CacheItemPriority.High, null);
                 }
@@ -143,10 +143,10 @@ namespace Syvevia.Web.Handlers
         /// </summary>
         /// <param name="path">The requested concatenated path.</param>
         /// <param name="type">The response's content type, whose file extension alone is served.</param>
-        /// <param name="ifExists">Do any files we're trying to load exist?</param>
+        /// <param name="exists">Do any files we're trying to load exist?</param>
         /// <param name="contentLength">The total length of the combined set of files.</param>
         /// <returns>a full concatenated path to resolve to the local file storage</returns>
-        private string GetPath(string path, HttpResponseContentType type, out bool ifExists, out int contentLength)
+        private string GetPath(string path, HttpResponseContentType type, out bool exists, out int contentLength)
         {
             string orig = _context.Server.MapPath(path);
             string ext = type == HttpResponseContentType.JavaScript ? ".js" : ".css";
@@ -157,20 +157,20 @@ namespace Syvevia.Web.Handlers
             {
                 FileInfo info = new FileInfo(min);
                 contentLength = (int)info.Length;
-                ifExists = true;
+                exists = true;
                 return min;
             }
             else if (allowed && File.Exists(orig))
             {
                 FileInfo info = new FileInfo(orig);
                 contentLength = (int)info.Length;
-                ifExists = true;
+                exists = true;
                 return orig;
             }
             else
             {
                 contentLength = 0;
-                ifExists = false;
+                exists = false;
                 return orig;
             }
         }

@@ -43,9 +43,9 @@ namespace Syvevia.Web.Modules{
 
         private bool IsExtIncluded(string exts, string ext) {
 // ReSharper disable LoopCanBeConvertedToQuery
-            foreach(var ex in exts.Split(',')) {
+            foreach(var entry in exts.Split(',')) {
 // ReSharper restore LoopCanBeConvertedToQuery
-                var item = ex.Trim();
+                var item = entry.Trim();
                 if(string.Equals(item, ext, StringComparison.OrdinalIgnoreCase)) return true;
             }
             return false;

@@ -25,9 +25,9 @@ namespace Syvevia.Web.UI {
 
         protected override void Render(HtmlTextWriter writer)
         {
-            var cjs = new ClientResourceManager(_jsGroups, _cssGroups);
+            var manager = new ClientResourceManager(_jsGroups, _cssGroups);
             try {
-                writer.Write(cjs.GetHtml());
+                writer.Write(manager.GetHtml());
             } finally {
                 writer.Flush();
             }

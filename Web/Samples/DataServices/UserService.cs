@@ -34,11 +34,11 @@ namespace Syvevia.Web.Samples.DataServices
         [DataServiceMethod]
         public void RemoveCache()
         {
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add("Id", "1");
+            Dictionary<string, string> paramList = new Dictionary<string, string>();
+            paramList.Add("Id", "1");
       
-            string ClientCacheKey = this.CacheProvider.GetCacheKey(dic, this.FullTypeName, "GetUser", this.CompressionEncoding, null);
-            this.CacheProvider.RemoveCache(ClientCacheKey, this.Context, this.CacheProvider.DefaultCacheDirectory);
+            string clientCacheKey = this.CacheProvider.GetCacheKey(paramList, this.FullTypeName, "GetUser", this.CompressionEncoding, null);
+            this.CacheProvider.RemoveCache(clientCacheKey, this.Context, this.CacheProvider.DefaultCacheDirectory);
         }
     }
 
