@@ -10,7 +10,7 @@ namespace Syvevia.Utils
     {
         public static void GenerateRandomString(StringBuilder sb, int size)
         {
-            char[] chars = new Char[52];
+            char[] chars;
             string allowedChars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
             chars = allowedChars.ToCharArray();

@@ -554,7 +554,7 @@ namespace Syvevia.Web
 
                 if (cacheable)
                 {
-                    string key = string.Empty;
+                    string key;
                     param = MapParameters(paramInfo, out key, attr);
 
                     writable = GetCache(key, attr);

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Web;
 using System.Web.UI;
-using SCGui = System.Collections.Generic;
 
 namespace Syvevia.Web
 {
@@ -50,7 +49,7 @@ namespace Syvevia.Web
         /// </summary>
         /// <param name="resx">A list of client resources.</param>
         /// <param name="sb">The string builder instance to create script element on.</param>
-        internal void Script(SCGui.IList<IClientResource> resx, StringBuilder sb)
+        internal void Script(IList<IClientResource> resx, StringBuilder sb)
         {
             var attributes = new Dictionary<string, string>(1)
             {
@@ -105,7 +104,7 @@ namespace Syvevia.Web
         /// </summary>
         /// <param name="resx">A list of client resouces.</param>
         /// <param name="sb">The string builder instance to create script element on.</param>
-        internal void Link(SCGui.IList<IClientResource> resx, StringBuilder sb)
+        internal void Link(IList<IClientResource> resx, StringBuilder sb)
         {
             var attributes = new Dictionary<string, string>(2)
             {
